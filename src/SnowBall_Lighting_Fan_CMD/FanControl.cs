@@ -55,7 +55,7 @@ namespace SnowBall_Lighting_Fan_CMD {
         public int cbSize;
         public Guid interfaceClassGuid;
         public int flags;
-        public int reserved;
+        public IntPtr reserved;
     }
 }
 
