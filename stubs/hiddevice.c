@@ -66,8 +66,7 @@ BOOL SetupDiEnumDeviceInterfaces(HANDLE DeviceInfoSet, void *DeviceInfoData, con
     if(DeviceInterfaceData->cbSize != sizeof *DeviceInterfaceData || MemberIndex >= *(DWORD *)DeviceInfoSet)
         return 0;
     DeviceInterfaceData->InterfaceClassGuid = GUID_DEVINTERFACE_HID;
-    DeviceInterfaceData->Flags = 1;
-    DeviceInterfaceData->Reserved = MemberIndex;
+    DeviceInterfaceData->Flags = 1; /* SPINT_ACTIVE */
     return 1;
 }
 
@@ -107,10 +106,10 @@ HANDLE CreateFileW(const char16_t *FileName, DWORD DesiredAccess, DWORD ShareMod
 BOOL WriteFile(HANDLE File, const uint8_t *Buffer, DWORD NumberOfBytesToWrite, DWORD *NumberOfBytesWritten, void *Overlapped) {
     int fd = (int)(intptr_t)File, state[VALUES], length;
     char text[256], *next = text;
-    ssize_t read = pread(fd, text, sizeof text - 1, 0);
-    if(read < 0 || NumberOfBytesToWrite != REPORT_LENGTH)
+    ssize_t stored = pread(fd, text, sizeof text - 1, 0);
+    if(stored < 0 || NumberOfBytesToWrite != REPORT_LENGTH)
         return 0;
-    text[read] = 0;
+    text[stored] = 0;
     for(int i = 0; i < VALUES; i++)
         state[i] = i >= DUTIES && i < UPDATE ? 50 : 0;
     for(int i = 0; i < VALUES && *(next += strcspn(next, "0123456789")); i++)
