@@ -60,17 +60,25 @@ namespace FanControl {
 				else if(args[0] == Resources.StringTable.GetEntry19())
 				{
 					result = CommandHandler.DeviceCommands.ReadSensorValues();
+					if(result!=0){
+						Console.WriteLine(Resources.StringTable.GetEntry13());
+						return result;
+					}
 					return 0;
 				}
 				else if(args[0] == Resources.StringTable.GetEntry20())
 				{
 				    //取得各區塊顏色
 					result = CommandHandler.DeviceCommands.ReadRawReport();
+					if(result!=0){
+						Console.WriteLine(Resources.StringTable.GetEntry13());
+						return result;
+					}
 					return 0;
 				}
 				else if(args[0] == Resources.StringTable.GetEntry21())
 				{
-					if(args.Length > 1 && args[1].Contains(Resources.StringTable.GetEntry22()))
+					if(args.Length > 1 && args[1].Contains(Resources.StringTable.GetEntry22()) && CommandHandler.DeviceCommands.IsZone(args[1].Split('=')[0]))
 					{
 						//執行方法回傳取值
 						string[] parts = args[1].Split('=');
@@ -82,10 +90,16 @@ namespace FanControl {
 						Console.WriteLine(Resources.StringTable.GetEntry23());
 						return 0;
 					}
+					else
+					{
+						Console.WriteLine(Resources.StringTable.GetEntry17());
+						Console.WriteLine(Resources.StringTable.GetEntry18());
+						return 7;
+					}
 				}
 				else if(args[0] == Resources.StringTable.GetEntry24())
 				{
-					if(args.Length > 1 && args[1].Contains(Resources.StringTable.GetEntry22()))
+					if(args.Length > 1 && args[1].Contains(Resources.StringTable.GetEntry22()) && CommandHandler.DeviceCommands.IsZone(args[1].Split('=')[0]) && Byte.TryParse(args[1].Split('=')[1], out _))
 					{
 						//執行方法回傳取值
 						string[] parts = args[1].Split('=');
@@ -96,6 +110,12 @@ namespace FanControl {
 						}
 						Console.WriteLine(Resources.StringTable.GetEntry23());
 						return 0;
+					}
+					else
+					{
+						Console.WriteLine(Resources.StringTable.GetEntry17());
+						Console.WriteLine(Resources.StringTable.GetEntry18());
+						return 7;
 					}
 				}
 				else if(args[0] == Resources.StringTable.GetEntry25() )
@@ -275,6 +295,12 @@ namespace FanControl {
 		/******
 		*專用指令
 		***/
+
+			//區塊編號 0~6
+			public static bool IsZone(string zone) {
+				string[] zones = { Resources.StringTable.GetEntry44(), Resources.StringTable.GetEntry54(), Resources.StringTable.GetEntry55(), Resources.StringTable.GetEntry56(), Resources.StringTable.GetEntry57(), Resources.StringTable.GetEntry58(), Resources.StringTable.GetEntry59() };
+				return Array.Exists(zones, id => String.Compare(zone, id, true)==0);
+			}
 
 			//自訂Logo顏色
 			public static ushort SetLedColor(string zone, string color) {

@@ -77,8 +77,14 @@ namespace FanControl.Tests {
         [Fact]
         public void MalformedCommandsAreRefused() {
             Assert.Equal((1, "Input command format is incorrect.\nPlease input -h to show usage.\n"), Run());
-            Assert.Equal((7, "Input test command format is incorrect.\nPlease input -h to show usage.\n"), Run("-x"));
-            Assert.Equal((7, "Input test command format is incorrect.\nPlease input -h to show usage.\n"), Run("-v", "1V2404S01"));
+            const string incorrect = "Input test command format is incorrect.\nPlease input -h to show usage.\n";
+            Assert.Equal((7, incorrect), Run("-x"));
+            Assert.Equal((7, incorrect), Run("-v", "1V2404S01"));
+            Assert.Equal((7, incorrect), Run("-t"));
+            Assert.Equal((7, incorrect), Run("-t", "7=r"));
+            Assert.Equal((7, incorrect), Run("-SetFanDuty", "2-40"));
+            Assert.Equal((7, incorrect), Run("-SetFanDuty", "7=40"));
+            Assert.Equal((7, incorrect), Run("-SetFanDuty", "2=300"));
         }
 
         [Fact]
@@ -90,6 +96,8 @@ namespace FanControl.Tests {
         public void UnpluggedDeviceFailsToConnect() {
             unplugged = "1";
             Assert.Equal((2, "Connect to device failed.\n"), Run("-u"));
+            Assert.Equal((2, "Connect to device failed.\n"), Run("-Get_Fan_RPM_Mode"));
+            Assert.Equal((2, "Connect to device failed.\n"), Run("-Log"));
         }
     }
 }
