@@ -9,8 +9,8 @@ namespace FanControl {
 		static extern int CloseHandle(IntPtr handle);
 		
 		static int Main(string[] args) {
-			string expectedSerial = String.Empty;
-			string currentSerial = String.Empty;
+			string expectedVersion = String.Empty;
+			string currentVersion = String.Empty;
 			int separatorIndex = -1;
 			int result = 0;
 			if(args.Length>0)
@@ -26,21 +26,21 @@ namespace FanControl {
 				    {
 	                    //取得燈效序號
 						separatorIndex = -1;
-						expectedSerial = String.Empty;
+						expectedVersion = String.Empty;
 						separatorIndex = args[1].LastIndexOf('=');
-				        expectedSerial = args[1].Substring(separatorIndex+1);
+				        expectedVersion = args[1].Substring(separatorIndex+1);
 						
 						//執行方法回傳取值
-						result = CommandHandler.DeviceCommands.ReadDeviceInfo(out currentSerial);
+						result = CommandHandler.DeviceCommands.ReadDeviceInfo(out currentVersion);
 	
 						//判斷回傳結果
 						if(result!=0){
 						    Console.WriteLine(Resources.StringTable.GetEntry13());
 						    return result;
 						}
-						Console.WriteLine(Resources.StringTable.GetEntry14(),currentSerial);
+						Console.WriteLine(Resources.StringTable.GetEntry14(),currentVersion);
 						//比較序號 相同為true 不同為false
-						if(String.Compare(expectedSerial, currentSerial, true)==0)
+						if(String.Compare(expectedVersion, currentVersion, true)==0)
 						{
 							Console.WriteLine(Resources.StringTable.GetEntry15());
 							return 0;
@@ -103,7 +103,7 @@ namespace FanControl {
 					{
 						//執行方法回傳取值
 						string[] parts = args[1].Split('=');
-						result = CommandHandler.DeviceCommands.SetLedLevel(parts[0], parts[1]);
+						result = CommandHandler.DeviceCommands.SetFanDuty(parts[0], parts[1]);
 						if(result!=0){
 							Console.WriteLine(Resources.StringTable.GetEntry13());
 							return result;
@@ -120,7 +120,7 @@ namespace FanControl {
 				}
 				else if(args[0] == Resources.StringTable.GetEntry25() )
 				{
-					result = CommandHandler.DeviceCommands.ApplyConfig();
+					result = CommandHandler.DeviceCommands.EnterUpdateMode();
 					if(result!=0)
 					{
 						Console.WriteLine(Resources.StringTable.GetEntry13());
@@ -410,7 +410,7 @@ namespace FanControl {
 			}
 					
 			//自訂區塊亮度
-			public static ushort SetLedLevel(string zone, string level) {
+			public static ushort SetFanDuty(string zone, string level) {
 				HIDInterface hid = new HIDInterface();
 				HIDInterface.HidDevice device = new HIDInterface.HidDevice();
 				device.vID = 0x0416;			
@@ -494,7 +494,7 @@ namespace FanControl {
 				return 2;				
 			}
 			
-			public static ushort ApplyConfig() {
+			public static ushort EnterUpdateMode() {
 				HIDInterface hid = new HIDInterface();
 				HIDInterface.HidDevice device= new HIDInterface.HidDevice();
 				device.vID = 0x0416;			
