@@ -189,8 +189,7 @@ namespace FanControl {
 					hid.Send_iohandle(request, 64);
 					byte[] buffer= new byte[61];
 	
-					byte[] response= new byte[61];
-				    response= hid.ReadMCUData(buffer, 64);
+					byte[] response = hid.ReadMCUData(buffer, 64);
 					string[] parts = new string[7];
 				    parts[0] = response[1].ToString();
 				    parts[1] = Encoding.ASCII.GetString(response,2,1);
@@ -207,11 +206,10 @@ namespace FanControl {
 					if(parts[5].Length <2) {
 						parts[5] = Resources.StringTable.GetEntry44() + parts[5];
 					}
-				    if((int)response[7] != 0 && (int)response[7] != 0x00) {
+				    if(response[7] != 0) {
 						parts[6] = Encoding.ASCII.GetString(response,7,1);
 					}
 				    info = string.Concat(parts);
-					response = null;
 				    hid.DisConnect();
                     //關閉硬體
 				    CommandHandler.CloseHandle(hid.oSp.hIO_hidDeviceHandle);
@@ -240,16 +238,12 @@ namespace FanControl {
 					request[2] = 0x20; 
 					hid.Send_iohandle(request, 64);
 					byte[] buffer= new byte[61];
-					byte[] response= new byte[61];
-				    response = hid.ReadMCUData(buffer, 64);
+					byte[] response = hid.ReadMCUData(buffer, 64);
 	
-					int value = 0;
 					for(int zone =1; zone<7;zone++) {
-						Int32.TryParse(response[zone+3].ToString(), out value);
-						value *= 100;
+						int value = response[zone+3] * 100;
 						Console.WriteLine(Resources.StringTable.GetEntry45(),zone,value.ToString());
 					}	
-					response = null;
 				    hid.DisConnect();//關閉硬體
                     //關閉硬體
 				    CommandHandler.CloseHandle(hid.oSp.hIO_hidDeviceHandle);
@@ -274,14 +268,12 @@ namespace FanControl {
 					request[1] = 0x21; 
 					hid.Send_iohandle(request, 64);
 					byte[] buffer= new byte[61];
-					byte[] response= new byte[61];
-				    response = hid.ReadMCUData(buffer, 64);
+					byte[] response = hid.ReadMCUData(buffer, 64);
 	
 					Console.WriteLine(Resources.StringTable.GetEntry46());
 					for(int index =1; index<19;index++) {
 					Console.Write(response[index].ToString(Resources.StringTable.GetEntry47()) + Resources.StringTable.GetEntry48());//輸出16進位
 					}				
-					response = null;
 				    hid.DisConnect();//關閉硬體
                     //關閉硬體
 				    CommandHandler.CloseHandle(hid.oSp.hIO_hidDeviceHandle);
